@@ -20,9 +20,7 @@ static class Program
         var item = (Outlook.MailItem)(args.Length > 1 ? outlook.Session.OpenSharedItem(args[1]) : outlook.CreateItem(Outlook.OlItemType.olMailItem));
         item.Display();
         System.Windows.Forms.Application.Run(outlook.ActiveInspector());
-        // Tray icons left behind must be finalized while the window system is still up
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
+        outlook.Quit();
         return 0;
     }
 }

@@ -69,6 +69,24 @@ namespace Microsoft.Office.Interop.Outlook
             host.RaiseStartup();
         }
 
+        /// <summary>
+        /// Closes Outlook's windows. Tray icons left by add-ins are disposed here, while the window
+        /// system is still up: Mono's finalizer for an undisposed NotifyIcon fails at process exit.
+        /// </summary>
+        public void Quit()
+        {
+            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+            {
+                if (f.GetType().FullName == "System.Windows.Forms.NotifyIcon+BalloonWindow")
+                {
+                    var window = System.Windows.Forms.Control.FromHandle((IntPtr)f.GetType().GetField("owner", field).GetValue(f));
+                    ((IDisposable)window.GetType().GetField("owner", field).GetValue(window)).Dispose();
+                }
+                f.Close();
+            }
+        }
+
         internal bool RaiseItemSend(MailItem item)
         {
             bool cancel = false;

@@ -42,7 +42,7 @@ public class JobTests : IDisposable
 
     public void Dispose()
     {
-        foreach (Form f in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList()) f.Close();
+        app.Quit();
         Directory.Delete(root, true);
     }
 
