@@ -9,7 +9,7 @@ using System.Text;
 
 namespace Microsoft.Exchange.WebServices.Data
 {
-    public enum ExchangeVersion { Exchange2007_SP1, Exchange2010, Exchange2010_SP1, Exchange2010_SP2, Exchange2013 }
+    public enum ExchangeVersion { Exchange2007_SP1 }
     public enum Importance { Low, Normal, High }
 
     public class ExchangeService

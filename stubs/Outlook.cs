@@ -16,7 +16,7 @@ using Microsoft.VisualStudio.Tools.Applications.Runtime;
 namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlAccountType { olExchange = 0, olImap = 1, olPop3 = 2, olHttp = 3, olEas = 4, olOtherAccount = 5 }
-    public enum OlMailRecipientType { olOriginator = 0, olTo = 1, olCC = 2, olBCC = 3 }
+    public enum OlMailRecipientType { olTo = 1, olCC = 2, olBCC = 3 }
     public enum OlDefaultFolders { olFolderDeletedItems = 3, olFolderSentMail = 5, olFolderInbox = 6, olFolderDrafts = 16 }
     public enum OlInspectorClose { olSave = 0, olDiscard = 1 }
     public enum OlImportance { olImportanceLow = 0, olImportanceNormal = 1, olImportanceHigh = 2 }
@@ -172,14 +172,13 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>Items of a folder; indexes start at 1.</summary>
-    public class Items : IEnumerable
+    public class Items
     {
         readonly List<MailItem> list;
         internal Items(List<MailItem> list) { this.list = list; }
 
         public int Count { get { return list.Count; } }
         public object this[int index] { get { return list[index - 1]; } }
-        public IEnumerator GetEnumerator() { return list.GetEnumerator(); }
 
         /// <summary>Takes the one filter form the add-in uses: [MessageClass] = '...'.</summary>
         public Items Restrict(string filter)
@@ -261,7 +260,6 @@ namespace Microsoft.Office.Interop.Outlook
         internal readonly List<Recipient> list = new List<Recipient>();
         internal Recipients(Application app) { this.app = app; }
 
-        public int Count { get { return list.Count; } }
         public IEnumerator GetEnumerator() { return list.ToList().GetEnumerator(); }
 
         public Recipient Add(string Name)
