@@ -65,7 +65,7 @@ namespace Microsoft.Exchange.WebServices.Data
             {
                 int colon = line.IndexOf(':');
                 if (colon > 0 && new[] { "to", "cc", "bcc" }.Contains(line.Substring(0, colon).Trim().ToLowerInvariant()))
-                    recipients.AddRange(line.Substring(colon + 1).Split(';', ',').Select(a => a.Trim()).Where(a => a.Length > 0));
+                    recipients.AddRange(AddressList.Split(line.Substring(colon + 1)));
             }
             string file = Guid.NewGuid() + ".eml";
             foreach (string folder in recipients.Select(ExchangeService.Mailbox).Where(Directory.Exists).Select(m => Path.Combine(m, "Inbox"))

@@ -1,5 +1,4 @@
 // Stand-in for the MIME library the add-in composes messages with (namespace MIME); MimeKit does the work.
-using System.Linq;
 using System.Text;
 
 namespace MIME
@@ -17,7 +16,7 @@ namespace MIME
 
         static void Add(MimeKit.InternetAddressList list, string addresses)
         {
-            foreach (string a in (addresses ?? "").Split(';', ',').Select(a => a.Trim()).Where(a => a.Length > 0))
+            foreach (string a in AddressList.Split(addresses))
                 list.Add(MimeKit.MailboxAddress.Parse(a));
         }
 

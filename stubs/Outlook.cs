@@ -277,7 +277,7 @@ namespace Microsoft.Office.Interop.Outlook
         internal void Set(OlMailRecipientType type, string names)
         {
             list.RemoveAll(r => r.Type == (int)type);
-            foreach (string n in (names ?? "").Split(';', ',').Select(n => n.Trim()).Where(n => n.Length > 0))
+            foreach (string n in AddressList.Split(names))
                 Add(n).Type = (int)type;
         }
     }

@@ -43,10 +43,6 @@ namespace shellsafebridge
             catch (CryptographicException) { return null; }
         }
 
-        static string[] Addresses(string list)
-        {
-            return (list ?? "").Split(';', ',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
-        }
 
         /// <summary>
         /// Enveloped input is first decrypted with the user's key; then, when signing, signed data
@@ -56,9 +52,9 @@ namespace shellsafebridge
         public void SignEncrypt_Mail(string inFile, string outFile, string to, string cc, string bcc, bool sign, bool encrypt,
             out string toOut, out string ccOut, out string bccOut)
         {
-            toOut = string.Join("; ", Addresses(to));
-            ccOut = string.Join("; ", Addresses(cc));
-            bccOut = string.Join("; ", Addresses(bcc));
+            toOut = string.Join("; ", AddressList.Split(to));
+            ccOut = string.Join("; ", AddressList.Split(cc));
+            bccOut = string.Join("; ", AddressList.Split(bcc));
             X509Certificate2 own = Own();
             byte[] data = File.ReadAllBytes(inFile);
             if (ContentType(data) == EnvelopedData)
@@ -80,7 +76,7 @@ namespace shellsafebridge
             if (encrypt)
             {
                 var recipients = new CmsRecipientCollection(new CmsRecipient(own));
-                foreach (string address in Addresses(to + ";" + cc + ";" + bcc))
+                foreach (string address in AddressList.Split(to + ";" + cc + ";" + bcc))
                 {
                     string cer = Path.Combine(Certificates, address + ".cer");
                     if (!File.Exists(cer)) throw new SS_Exception(2, "No certificate for " + address);
