@@ -302,7 +302,7 @@ namespace sendSAFEExchange
                     {
                         foreach (string s in ccAddrs.Split(new char[] { ';', ' ' }))
                         {
-                            if (!tempMailItem.To.Contains(s))
+                            if (!tempMailItem.CC.Contains(s))
                             {
                                 Outlook.Recipient recip = tempMailItem.Recipients.Add(s);
                                 recip.Type = (int)Outlook.OlMailRecipientType.olCC;
@@ -318,7 +318,7 @@ namespace sendSAFEExchange
                     {
                         foreach (string s in bccAddrs.Split(new char[] { ';', ' ' }))
                         {
-                            if (!tempMailItem.To.Contains(s))
+                            if (!tempMailItem.BCC.Contains(s))
                             {
                                 Outlook.Recipient recip = tempMailItem.Recipients.Add(s);
                                 recip.Type = (int)Outlook.OlMailRecipientType.olBCC;
@@ -420,8 +420,9 @@ namespace sendSAFEExchange
             ico.Text = "sendSAFE";
             ico.BalloonTipTitle = "sendSAFE";
             ico.BalloonTipText = "Your email has been sent using sendSAFE.";
-            // The NotifyIcon is never hidden or disposed, so each successful send leaves another
-            // tray icon until the process exits.
+            // The NotifyIcon is disposed when its balloon closes, so no tray icon is left behind.
+            ico.BalloonTipClosed += (s, args) => ico.Dispose();
+            ico.BalloonTipClicked += (s, args) => ico.Dispose();
             ico.ShowBalloonTip(1000);
             // The draft is discarded without saving, because the message has already gone out
             // through EWS.
@@ -509,9 +510,9 @@ namespace sendSAFEExchange
             // Validates an email
             //'--------------------------------            
 
-            string r = "^([a-zA-Z0-9_\\-\\.]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([a-zA-Z0-9\\-]+\\.)+))([a-zA-Z]{2,5}|[0-9]{1,3})(\\]?)$";
-            // The pattern is built on each call; the top-level domain must be 2 to 5 letters or an
-            // IP-style 1 to 3 digits, so longer endings such as ".museum" are rejected.
+            string r = "^([a-zA-Z0-9_\\-\\.]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([a-zA-Z0-9\\-]+\\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\\]?)$";
+            // The pattern is built on each call; the top-level domain must be 2 or more letters or
+            // an IP-style 1 to 3 digits.
             System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex(r, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             System.Text.RegularExpressions.Match m = re.Match(sMail);
 

@@ -85,9 +85,7 @@ namespace sendSAFEExchange.BussinesLogic
                         {
                             foreach (string recipient in strCc.Split(';', ' '))
                             {
-                                // The Cc and Bcc loops check against the To line, not Cc or Bcc,
-                                // so an address already on Cc can be added again.
-                                if (!mail.To.Contains(recipient))
+                                if (!mail.CC.Contains(recipient))
                                 {
                                     Outlook.Recipient newRecipient = mail.Recipients.Add(recipient);
                                     newRecipient.Type = (int)Outlook.OlMailRecipientType.olCC;
@@ -100,7 +98,7 @@ namespace sendSAFEExchange.BussinesLogic
                         {
                             foreach (string recipient in strBcc.Split(';', ' '))
                             {
-                                if (!mail.To.Contains(recipient))
+                                if (!mail.BCC.Contains(recipient))
                                 {
                                     Outlook.Recipient newRecipient = mail.Recipients.Add(recipient);
                                     newRecipient.Type = (int)Outlook.OlMailRecipientType.olBCC;
@@ -157,7 +155,7 @@ namespace sendSAFEExchange.BussinesLogic
                     string innerMimeContent = sb.ToString();
                     string mimeContent =
                     innerMimeContent +
-                    Convert.ToBase64String(File.ReadAllBytes(p7mFilePath));
+                    Convert.ToBase64String(File.ReadAllBytes(p7mFilePath), Base64FormattingOptions.InsertLineBreaks);
 
                     // Assign to the draft message (OuterEmail)
                     OuterEmail.MimeContent =
