@@ -181,11 +181,10 @@ namespace sendSAFEExchange
                         break;
 
                     default:
-                        // With several accounts the form is expected to fill sender_account; its
-                        // dialog result is not checked, so a cancel goes on with whatever the form
-                        // left in SmtpAddress.
+                        // With several accounts the form fills sender_account; a cancel ends the
+                        // click before anything is sent.
                         SelectExchangeAccountForm frm = new SelectExchangeAccountForm(sender_account);
-                        frm.ShowDialog();
+                        if (frm.ShowDialog() != DialogResult.OK) return;
                         break;
                 }
 
@@ -344,9 +343,9 @@ namespace sendSAFEExchange
                 ExchangeService ews_svc = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
 
                 ews_svc.UseDefaultCredentials = true;
-                // Autodiscover uses the original item's send account with Windows credentials,
-                // while the From header below uses sender_account, so the two can differ.
-                ews_svc.AutodiscoverUrl(originalMailItem.SendUsingAccount.SmtpAddress);
+                // Autodiscover uses the chosen sender_account with Windows credentials, the
+                // account the From header below names.
+                ews_svc.AutodiscoverUrl(sender_account.SmtpAddress);
                 // The temp Outlook item is only dropped from this reference; it is never saved or
                 // sent, and the EWS message replaces it.
                 tempMailItem = null;

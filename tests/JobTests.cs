@@ -261,12 +261,15 @@ public class JobTests : IDisposable
         Assert.StartsWith("No suitable account:", Assert.Single(Answering(() => Click(Open(PlainEml(), "bob@example.com"), "btnSend"))));
 
         Start("olExchange;Alice Example;alice@example.com\nolExchange;Alice Two;alice2@example.com");
+        Assert.Empty(Answering(() => Click(Open(PlainEml(), "bob@example.com"), "btnSend"), dialog => Click(dialog, "CancelButton1")));
+        Assert.Empty(Mailbox("bob"));
         Answering(() => Click(Open(PlainEml(), "bob@example.com"), "btnSend"), dialog =>
         {
             Find<ListBox>(dialog, "AccountsListBox").SelectedIndex = 1;
             Click(dialog, "OkButton");
         });
         Assert.Contains("\nFrom: alice2@example.com", File.ReadAllText(Assert.Single(Mailbox("bob"))));
+        Assert.Single(Mailbox("alice2", "Sent Items"));
     }
 
     [Fact]
