@@ -76,10 +76,10 @@ namespace sendSAFEExchange
 
                         // Retrieve SMTP address using an MAPI property
                         var propAccessor = recipient.PropertyAccessor;
-                        // The property is read through the MAPI proptag schema and turned into
-                        // text with ToString, so a recipient with no value for it throws here and
-                        // stops the remaining recipients from being added.
-                        string sRecipientSmtp = propAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+                        // A recipient with no value for the property is left out; the remaining
+                        // recipients are still added.
+                        string sRecipientSmtp = GetSmtpAddress(propAccessor);
+                        if (sRecipientSmtp == null) break;
 
                         // Each entry is written as "Name (smtp); ", the exact form
                         // GetAddressesFromTextBox parses back at send time.
@@ -99,7 +99,8 @@ namespace sendSAFEExchange
 
                         // Retrieve SMTP address using an MAPI property
                         propAccessor = recipient.PropertyAccessor;
-                        sRecipientSmtp = propAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+                        sRecipientSmtp = GetSmtpAddress(propAccessor);
+                        if (sRecipientSmtp == null) break;
 
                         CcTextBox.AppendText(sRecipientName + " (" +
                         sRecipientSmtp + "); ");
@@ -117,13 +118,29 @@ namespace sendSAFEExchange
 
                         // Retrieve SMTP address using an MAPI property
                         propAccessor = recipient.PropertyAccessor;
-                        sRecipientSmtp = propAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+                        sRecipientSmtp = GetSmtpAddress(propAccessor);
+                        if (sRecipientSmtp == null) break;
 
                         BccTextBox.AppendText(sRecipientName + " (" +
                         sRecipientSmtp + "); ");
                         break;
                 } //end switch
             } // end foreach
+        }
+
+        /// <summary>
+        /// The SMTP address read through the MAPI proptag schema, or null when the recipient has none.
+        /// </summary>
+        private static string GetSmtpAddress(Outlook.PropertyAccessor propAccessor)
+        {
+            try
+            {
+                return propAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         private void btnSecurityProps_Click(object sender, EventArgs e)
