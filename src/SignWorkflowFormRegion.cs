@@ -261,8 +261,8 @@ namespace sendSAFEExchange
 
                     StringBuilder sb = new StringBuilder();
                     mime.StoreBody(sb);
-                    // Written as ASCII, so any character outside that range in the body or headers
-                    // becomes "?" in the file handed to the signer.
+                    // Written as ASCII; the MIME text encodes any other character of the body or
+                    // headers, so none is lost in the file handed to the signer.
                     File.WriteAllBytes(mime_temp, System.Text.Encoding.ASCII.GetBytes(sb.ToString()));
                 }
                 #endregion
@@ -277,17 +277,25 @@ namespace sendSAFEExchange
                     // Reads mime_temp and writes the signed (and, when bEncrypt, encrypted) result
                     // to safeTempFilename; the out lists hold the recipients as the signer reports
                     // them.
-                    safe.SignEncrypt_Mail(
-                        mime_temp,
-                        safeTempFilename,
-                        tempMailItem.To,
-                        tempMailItem.CC,
-                        tempMailItem.BCC,
-                        true,
-                        bEncrypt,
-                        out toAddrs,
-                        out ccAddrs,
-                        out bccAddrs);
+                    try
+                    {
+                        safe.SignEncrypt_Mail(
+                            mime_temp,
+                            safeTempFilename,
+                            tempMailItem.To,
+                            tempMailItem.CC,
+                            tempMailItem.BCC,
+                            true,
+                            bEncrypt,
+                            out toAddrs,
+                            out ccAddrs,
+                            out bccAddrs);
+                    }
+                    finally
+                    {
+                        // The plain copy of the message is not kept once the signer has read it
+                        File.Delete(tempDir + @"mime.txt");
+                    }
                 }
 
                 // Only when encrypting are the signer's recipient lists taken over; for signing
@@ -401,17 +409,16 @@ namespace sendSAFEExchange
                     sw.AppendLine("Cc: " + cc_addr);
                 if (!string.IsNullOrEmpty(bcc_addr))
                     sw.AppendLine("Bcc: " + bcc_addr);
-                sw.AppendLine("Subject: " + originalMailItem.Subject);
-                // smime-type=signed-data is stated even when the content is encrypted.
-                sw.AppendLine("Content-Type: application/pkcs7-mime; smime-type=signed-data; name=\"smime.p7m\"");
+                sw.AppendLine("Subject: " + Util.EncodeHeader(originalMailItem.Subject));
+                sw.AppendLine("Content-Type: application/pkcs7-mime; smime-type=" + (bEncrypt ? "enveloped-data" : "signed-data") + "; name=\"smime.p7m\"");
                 sw.AppendLine("Content-Disposition: attachment; filename=\"smime.p7m\"");
                 sw.AppendLine("Content-Transfer-Encoding: base64");
                 // The empty line ends the header block; the base64 body must follow it directly.
                 sw.AppendLine(@"");
 
                 string sHeader = sw.ToString();
-                // The whole signer output is base64 encoded in one line with no line breaks.
-                string strRFC822Msg = sHeader + Convert.ToBase64String(File.ReadAllBytes(safeTempFilename));
+                // The whole signer output is base64 encoded in lines of 76 characters.
+                string strRFC822Msg = sHeader + Convert.ToBase64String(File.ReadAllBytes(safeTempFilename), Base64FormattingOptions.InsertLineBreaks);
                 ews_msg.MimeContent = new MimeContent(System.Text.Encoding.ASCII.HeaderName, System.Text.Encoding.ASCII.GetBytes(strRFC822Msg));
                 // Sends through EWS and keeps a copy in Sent Items, independent of the Outlook
                 // item being composed.

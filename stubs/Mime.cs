@@ -22,10 +22,11 @@ namespace MIME
 
         public void AddAttachment(string path) { builder.Attachments.Add(path); }
 
-        /// <summary>Appends the whole MIME entity: headers, the text body and the attachments in base64.</summary>
+        /// <summary>Appends the whole MIME entity, 7-bit: headers, the text body and the attachments in base64.</summary>
         public void StoreBody(StringBuilder sb)
         {
             message.Body = builder.ToMessageBody();
+            message.Prepare(MimeKit.EncodingConstraint.SevenBit);
             sb.Append(message.ToString());
         }
     }

@@ -156,9 +156,12 @@ namespace Microsoft.Office.Interop.Outlook
     public class Store
     {
         readonly Dictionary<OlDefaultFolders, MAPIFolder> folders = new Dictionary<OlDefaultFolders, MAPIFolder>();
+        readonly System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
 
+        /// <summary>Like Outlook's objects, usable on Outlook's own thread only.</summary>
         public MAPIFolder GetDefaultFolder(OlDefaultFolders folder)
         {
+            if (System.Threading.Thread.CurrentThread != thread) throw new InvalidOperationException("Outlook's objects cannot be used on another thread.");
             MAPIFolder f;
             if (!folders.TryGetValue(folder, out f)) folders[folder] = f = new MAPIFolder();
             return f;
@@ -243,6 +246,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         /// <summary>Shows the item in an inspector: the read view for a received item, else the compose view.</summary>
         public void Display() { new Inspector(app, this, received).Display(); }
+
+        /// <summary>The item's open inspector, else a new one that is not shown.</summary>
+        public Inspector GetInspector { get { return app.inspectors.FirstOrDefault(i => i.CurrentItem == this) ?? new Inspector(app, this, received); } }
 
         MAPIFolder Folder(OlDefaultFolders f) { return SendUsingAccount.DeliveryStore.GetDefaultFolder(f); }
 

@@ -19,6 +19,7 @@ public class JobTests : IDisposable
 {
     static readonly string Here = Path.GetDirectoryName(typeof(JobTests).Assembly.Location);
     static readonly string Profile = Path.GetFullPath(Path.Combine(Here, "..", "..", "..", "..", "stubs", "profile"));
+    static readonly string Temp = sendSAFEExchange.Helpers.Util.GetOutlookSecureTempFolder();
     readonly string root = Path.Combine(Path.GetTempPath(), "security-tests-" + Guid.NewGuid());
     Outlook.Application app;
 
@@ -48,7 +49,7 @@ public class JobTests : IDisposable
 
     string Eml(MimeKit.MimeEntity body)
     {
-        var msg = new MimeKit.MimeMessage { Subject = "Report", Body = body };
+        var msg = new MimeKit.MimeMessage { Subject = "Résumé", Body = body };
         msg.From.Add(MimeKit.MailboxAddress.Parse("bob@example.com"));
         msg.To.Add(MimeKit.MailboxAddress.Parse("alice@example.com"));
         string path = Path.Combine(root, Guid.NewGuid() + ".eml");
@@ -58,7 +59,7 @@ public class JobTests : IDisposable
 
     string PlainEml()
     {
-        var builder = new MimeKit.BodyBuilder { TextBody = "Quarterly figures attached." };
+        var builder = new MimeKit.BodyBuilder { TextBody = "Quarterly figures attached: 3 €." };
         builder.Attachments.Add("report.txt", Encoding.ASCII.GetBytes("1 2 3"));
         return Eml(builder.ToMessageBody());
     }
@@ -84,14 +85,15 @@ public class JobTests : IDisposable
         return inspector;
     }
 
-    Outlook.Inspector Compose(string to, string sign)
+    Outlook.Inspector Compose(string to, string security)
     {
         var item = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
         item.Display();
         Outlook.Inspector inspector = app.ActiveInspector();
         Find<TextBox>(inspector, "To").Text = to;
         Find<TextBox>(inspector, "Body").Text = "Hi Bob";
-        Find<CheckBox>(inspector, "Sign").Checked = sign == "Sign";
+        Find<CheckBox>(inspector, "Sign").Checked = security.Contains("Sign");
+        Find<CheckBox>(inspector, "Encrypt").Checked = security.Contains("Encrypt");
         return inspector;
     }
 
@@ -139,6 +141,16 @@ public class JobTests : IDisposable
         ((MimeKit.MimePart)MimeKit.MimeMessage.Load(eml).Body).Content.DecodeTo(ms);
         return ms.ToArray();
     }
+
+    static byte[] Decrypted(byte[] data)
+    {
+        var enveloped = new EnvelopedCms();
+        enveloped.Decode(data);
+        enveloped.Decrypt(new X509Certificate2Collection(new X509Certificate2(Path.Combine(Here, "bob.pfx"), "")));
+        return enveloped.ContentInfo.Content;
+    }
+
+    static string SmimeType(string eml) { return MimeKit.MimeMessage.Load(eml).Body.ContentType.Parameters["smime-type"]; }
 
     static SignedCms Signed(byte[] data)
     {
@@ -195,23 +207,37 @@ public class JobTests : IDisposable
     public void WorkflowSend_SignsBodyAndAttachments()
     {
         Assert.Empty(Answering(() => Click(Open(PlainEml(), "bob@example.com"), "btnSend")));
-        SignedCms cms = Signed(P7m(Assert.Single(Mailbox("bob"))));
+        string eml = Assert.Single(Mailbox("bob"));
+        Assert.Equal("Résumé", MimeKit.MimeMessage.Load(eml).Subject);
+        Assert.Equal("signed-data", SmimeType(eml));
+        SignedCms cms = Signed(P7m(eml));
         Assert.Equal("Alice Example", Signer(cms.SignerInfos[0]));
         var inner = MimeKit.MimeMessage.Load(new MemoryStream(cms.ContentInfo.Content));
-        Assert.Equal("Quarterly figures attached.", inner.TextBody.Trim());
+        Assert.Equal("Quarterly figures attached: 3 €.", inner.TextBody.Trim());
         Assert.Equal("report.txt", inner.Attachments.Single().ContentDisposition.FileName);
         Assert.Single(Mailbox("alice", "Sent Items"));
         Assert.Null(app.ActiveInspector());
+        Assert.Empty(Directory.GetFiles(Temp, "*.txt"));
     }
 
     [Fact]
-    public void OutlookSend_SignsAndDiscardsTheDraft()
+    public void OutlookSend_SignsEncryptsAndDiscardsTheDraft()
     {
         var unrelated = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
         unrelated.Save();
-        Assert.Empty(Answering(() => Click(Compose("Bob Example", "Sign"), "Send")));
-        Assert.Contains("Hi Bob", Encoding.ASCII.GetString(Signed(P7m(Assert.Single(Mailbox("bob")))).ContentInfo.Content));
-        Thread.Sleep(1500);
+        Outlook.Inspector compose = Compose("Bob Example", "Sign Encrypt");
+        Find<TextBox>(compose, "Subject").Text = "Résumé";
+        Outlook.Inspector other = Open(PlainEml()); // another item's window, the active inspector
+        Assert.Empty(Answering(() => Click(compose, "Send")));
+        string eml = Assert.Single(Mailbox("bob"));
+        Assert.Equal("Résumé", MimeKit.MimeMessage.Load(eml).Subject);
+        Assert.Equal("enveloped-data", SmimeType(eml));
+        Assert.Contains("Hi Bob", Encoding.ASCII.GetString(Signed(Decrypted(P7m(eml))).ContentInfo.Content));
+        Assert.Empty(Directory.GetFiles(Temp, "mime.txt"));
+        Assert.Same(other, app.ActiveInspector());
+        // the cleanup timers run on this thread, Outlook's, as its messages are handled
+        for (DateTime end = DateTime.Now.AddSeconds(1.5); DateTime.Now < end; Thread.Sleep(20))
+            System.Windows.Forms.Application.DoEvents();
         Assert.Same(unrelated, Folder(Outlook.OlDefaultFolders.olFolderDrafts).Items[1]);
         Assert.Equal(1, Folder(Outlook.OlDefaultFolders.olFolderDrafts).Items.Count);
         Assert.Equal(0, Folder(Outlook.OlDefaultFolders.olFolderDeletedItems).Items.Count);
@@ -231,10 +257,9 @@ public class JobTests : IDisposable
         Outlook.Inspector inspector = Open(PlainEml(), "Bob Example (bob@example.com)");
         Find<CheckBox>(inspector, "EncryptCheckBox").Checked = true;
         Assert.Empty(Answering(() => Click(inspector, "btnSend")));
-        var enveloped = new EnvelopedCms();
-        enveloped.Decode(P7m(Assert.Single(Mailbox("bob"))));
-        enveloped.Decrypt(new X509Certificate2Collection(new X509Certificate2(Path.Combine(Here, "bob.pfx"), "")));
-        Assert.Equal("Alice Example", Signer(Signed(enveloped.ContentInfo.Content).SignerInfos[0]));
+        string eml = Assert.Single(Mailbox("bob"));
+        Assert.Equal("enveloped-data", SmimeType(eml));
+        Assert.Equal("Alice Example", Signer(Signed(Decrypted(P7m(eml))).SignerInfos[0]));
 
         inspector = Open(PlainEml(), "dave@example.com");
         Find<CheckBox>(inspector, "EncryptCheckBox").Checked = true;

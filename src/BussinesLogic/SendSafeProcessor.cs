@@ -58,8 +58,16 @@ namespace sendSAFEExchange.BussinesLogic
 
                     using (var objShellSAFEDispatcher = shellsafebridge.SS_SendSafe.Create_Instance())
                     {
-                        objShellSAFEDispatcher.SignEncrypt_Mail(mimeFilePath, p7mFilePath, strRecipients[0],
-                            strRecipients[1], strRecipients[2], bSign, bEncrypt, out strTo, out strCc, out strBcc);
+                        try
+                        {
+                            objShellSAFEDispatcher.SignEncrypt_Mail(mimeFilePath, p7mFilePath, strRecipients[0],
+                                strRecipients[1], strRecipients[2], bSign, bEncrypt, out strTo, out strCc, out strBcc);
+                        }
+                        finally
+                        {
+                            // The plain copy of the message is not kept once the signer has read it
+                            File.Delete(mimeFilePath);
+                        }
                     }
 
 
@@ -143,8 +151,8 @@ namespace sendSAFEExchange.BussinesLogic
                     {
                         sb.AppendLine("Bcc: " + strRecipients[2]);
                     }
-                    sb.AppendLine("Subject: " + mail.Subject);
-                    sb.AppendLine("Content-Type: application/pkcs7-mime; smime-type=signed-data; name=\"smime.p7m\"");
+                    sb.AppendLine("Subject: " + Helpers.Util.EncodeHeader(mail.Subject));
+                    sb.AppendLine("Content-Type: application/pkcs7-mime; smime-type=" + (bEncrypt ? "enveloped-data" : "signed-data") + "; name=\"smime.p7m\"");
                     sb.AppendLine("Content-Disposition: attachment; filename=\"smime.p7m\"");
                     sb.AppendLine("Content-Transfer-Encoding: base64");
                     // The blank line ends the header block; the base64 of the .p7m file that
@@ -194,9 +202,9 @@ namespace sendSAFEExchange.BussinesLogic
                 mail.MessageClass = "IPM.Note.sendSAFE";
                 mail.Save();
 
-                // Closing the inspector with discard stops Outlook from saving or sending the
-                // original draft itself.
-                Globals.ThisAddIn.Application.ActiveInspector().Close(Outlook.OlInspectorClose.olDiscard);
+                // Closing the mail's own inspector with discard stops Outlook from saving or sending
+                // the original draft itself.
+                mail.GetInspector.Close(Outlook.OlInspectorClose.olDiscard);
 
                 // A one-shot 200 ms timer lets Outlook finish closing the inspector before the
                 // Drafts folder is scanned; AutoReset false makes it fire exactly once.

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
 using MIME;
 using MAPIConcubine;
 using shellsafebridge;
@@ -39,7 +41,9 @@ namespace sendSAFEExchange.Helpers
                 msg.Body = item.Body;
                 foreach (Outlook.Attachment attachment in item.Attachments)
                 {
-                    msg.AddAttachment(SaveAttachment(attachment));
+                    string path = SaveAttachment(attachment);
+                    msg.AddAttachment(path);
+                    File.Delete(path);
                 }
                 return msg;
             }
@@ -71,8 +75,29 @@ namespace sendSAFEExchange.Helpers
             to.Body = from.Body;
             foreach (Outlook.Attachment attachment in from.Attachments)
             {
-                to.Attachments.Add(SaveAttachment(attachment));
+                string path = SaveAttachment(attachment);
+                to.Attachments.Add(path);
+                File.Delete(path);
             }
+        }
+
+        /// <summary>
+        /// Header text for MIME content written as ASCII: text with other characters becomes RFC 2047
+        /// encoded words (UTF-8, base64) of at most 75 characters, on folded lines.
+        /// </summary>
+        public static string EncodeHeader(string text)
+        {
+            if (text == null || text.All(c => c < 128)) return text;
+            var encoded = new StringBuilder();
+            for (int i = 0, n; i < text.Length; i += n)
+            {
+                // 15 characters are at most 45 bytes, 60 in base64; a surrogate pair stays whole
+                n = Math.Min(15, text.Length - i);
+                if (n > 1 && char.IsHighSurrogate(text[i + n - 1])) n--;
+                encoded.Append(i == 0 ? "" : Environment.NewLine + " ");
+                encoded.Append("=?utf-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes(text.Substring(i, n))) + "?=");
+            }
+            return encoded.ToString();
         }
 
         /// <summary>
