@@ -159,10 +159,9 @@ namespace sendSAFEExchange.BussinesLogic
                     // follows becomes the body.
                     sb.AppendLine("");
 
-                    // Inner email MIME content
-                    string innerMimeContent = sb.ToString();
+                    // Outer email MIME content: the header block, then the signer's output
                     string mimeContent =
-                    innerMimeContent +
+                    sb.ToString() +
                     Convert.ToBase64String(File.ReadAllBytes(p7mFilePath), Base64FormattingOptions.InsertLineBreaks);
 
                     // Assign to the draft message (OuterEmail)
@@ -249,7 +248,7 @@ namespace sendSAFEExchange.BussinesLogic
                         {
                             // Only items carrying the discard value are deleted; other items of
                             // this class are left alone.
-                            if ((SendSafeProperty.Value == ThisAddIn.SENDSAFE_PROP_TO_BE_DISCARDED))
+                            if (SendSafeProperty.Value == ThisAddIn.SENDSAFE_PROP_TO_BE_DISCARDED)
                             {
                                 // Marking the item read before deleting it keeps it from showing
                                 // as unread in Deleted Items until the second pass removes it.
@@ -299,7 +298,7 @@ namespace sendSAFEExchange.BussinesLogic
                         Outlook.UserProperty SendSafeProperty = item.UserProperties.Find(ThisAddIn.SENDSAFE_PROP_NAME, true);
                         if (SendSafeProperty != null)
                         {
-                            if ((SendSafeProperty.Value == ThisAddIn.SENDSAFE_PROP_TO_BE_DISCARDED))
+                            if (SendSafeProperty.Value == ThisAddIn.SENDSAFE_PROP_TO_BE_DISCARDED)
                             {
                                 // Deleting from Deleted Items removes the placeholder for good.
                                 item.Delete();
