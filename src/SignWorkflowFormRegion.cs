@@ -44,7 +44,7 @@ namespace sendSAFEExchange
         {
             // Show the Select Name Dialog
             var outlookApp = Globals.ThisAddIn.Application;
-            Outlook.SelectNamesDialog nameDialog = outlookApp.Session.GetSelectNamesDialog(); ;
+            Outlook.SelectNamesDialog nameDialog = outlookApp.Session.GetSelectNamesDialog();
             // olDefaultMail opens the dialog with To, Cc and Bcc wells, which is what makes
             // recipient.Type below come out as olTo, olCC or olBCC.
             nameDialog.SetDefaultDisplayMode(Outlook.OlDefaultSelectNamesDisplayMode.olDefaultMail);
@@ -416,9 +416,8 @@ namespace sendSAFEExchange
                 // The empty line ends the header block; the base64 body must follow it directly.
                 sw.AppendLine(@"");
 
-                string sHeader = sw.ToString();
                 // The whole signer output is base64 encoded in lines of 76 characters.
-                string strRFC822Msg = sHeader + Convert.ToBase64String(File.ReadAllBytes(safeTempFilename), Base64FormattingOptions.InsertLineBreaks);
+                string strRFC822Msg = sw.ToString() + Convert.ToBase64String(File.ReadAllBytes(safeTempFilename), Base64FormattingOptions.InsertLineBreaks);
                 ews_msg.MimeContent = new MimeContent(System.Text.Encoding.ASCII.HeaderName, System.Text.Encoding.ASCII.GetBytes(strRFC822Msg));
                 // Sends through EWS and keeps a copy in Sent Items, independent of the Outlook
                 // item being composed.
@@ -461,7 +460,7 @@ namespace sendSAFEExchange
             // Name (name@example.com); other@example.com
             // and returns them separated by "; "
 
-            string tmpChar;
+            string tmpEntry;
             string tmpAddr;
             string retString = "";
 
@@ -474,47 +473,47 @@ namespace sendSAFEExchange
             {
                 //Since the text box does have chars, loop it
                 //for the count
-                foreach (string tmpval in sTextBox.Split(new char[] { (';') }))
+                foreach (string tmpval in sTextBox.Split(new char[] { ';' }))
                 {
-                    tmpChar = tmpval.Trim();
+                    tmpEntry = tmpval.Trim();
                     // Splitting "a; ; b" gives an empty middle part after Trim, which is skipped
                     // instead of being rejected as an address.
-                    if (tmpChar.Length != 0)    //strings like "blabla; ; nisse" might break this otherwise...
+                    if (tmpEntry.Length != 0)    //strings like "blabla; ; nisse" might break this otherwise...
                     {
-                        if (EmailValidates(tmpChar))
-                            retString = retString + tmpChar + "; ";
+                        if (EmailValidates(tmpEntry))
+                            retString = retString + tmpEntry + "; ";
                         else
                         {
                             //we expect the user to type Name (Address)
                             string e;
-                            int idxStart = tmpChar.IndexOf('(');
+                            int idxStart = tmpEntry.IndexOf('(');
                             if (idxStart >= 0)
                             {
-                                tmpAddr = tmpChar.Substring(idxStart + 1);
+                                tmpAddr = tmpEntry.Substring(idxStart + 1);
                                 if (tmpAddr.Length <= 0)
                                 {
-                                    throw new Exception("invalid email address " + tmpChar);
+                                    throw new Exception("invalid email address " + tmpEntry);
                                 }
 
                                 int idxEnd = tmpAddr.IndexOf(')');
                                 if (idxEnd == -1)
                                 {
-                                    throw new Exception("invalid email address " + tmpChar);
+                                    throw new Exception("invalid email address " + tmpEntry);
                                 }
 
                                 e = tmpAddr.Remove(idxEnd);
                                 if (e.Length <= 0)
                                 {
-                                    throw new Exception("invalid email address " + tmpChar);
+                                    throw new Exception("invalid email address " + tmpEntry);
                                 }
                             }
                             else
-                                e = tmpChar;
+                                e = tmpEntry;
 
                             if (EmailValidates(e))
                                 retString = retString + e + "; ";
                             else
-                                throw new Exception("invalid email address: " + tmpChar);
+                                throw new Exception("invalid email address: " + tmpEntry);
                         }
                     }
                 }
