@@ -15,15 +15,15 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 // Each test starts Outlook's stand-in on a profile in a temp folder, loads the add-in into it as
 // the example does, and works the windows; results are read from the Exchange mailbox folders.
-public class JobTests : IDisposable
+public class AddInTests : IDisposable
 {
-    static readonly string Here = Path.GetDirectoryName(typeof(JobTests).Assembly.Location);
+    static readonly string Here = Path.GetDirectoryName(typeof(AddInTests).Assembly.Location);
     static readonly string Profile = Path.GetFullPath(Path.Combine(Here, "..", "..", "..", "..", "stubs", "profile"));
     static readonly string Temp = sendSAFEExchange.Helpers.Util.GetOutlookSecureTempFolder();
     readonly string root = Path.Combine(Path.GetTempPath(), "security-tests-" + Guid.NewGuid());
     Outlook.Application app;
 
-    public JobTests()
+    public AddInTests()
     {
         foreach (string m in new[] { "alice", "alice2", "bob", "dave" })
             Directory.CreateDirectory(Path.Combine(root, "exchange", m + "@example.com"));
