@@ -1,8 +1,8 @@
 namespace sendSAFEExchange.Helpers
 {
     /// <summary>
-    /// A timer that carries one object to its Elapsed handler. Elapsed is raised on the synchronizer that
-    /// made the timer (Outlook's), since Outlook's objects may be used on that synchronizer only.
+    /// A timer that carries one object to its Elapsed handler. Elapsed is raised on the thread that
+    /// made the timer (Outlook's), since Outlook's objects may be used on that thread only.
     /// </summary>
     public class ParameterizedTimer : System.Timers.Timer
     {
